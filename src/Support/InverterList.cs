@@ -7,8 +7,6 @@ using System;
 
 namespace Pelleren.Support
 {
-    public delegate void InverterListChangedHandler(object sender, EventArgs eventArguments);
-
     public class InverterList
     {
         public event InverterListChangedHandler InverterListChanged;

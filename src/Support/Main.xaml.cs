@@ -1160,12 +1160,15 @@ namespace Pelleren.Support
 
                 bool isNormalGroup = true;
                 int currentCount = 0;
+                uint groupIndex = 0;
                 #region group
                 if (iGroup.GroupName.StartsWith("FE"))
                 {
+                    groupIndex = invInfo.u16_ivtFEGroupIndex;
                 }
                 else if (iGroup.GroupName.StartsWith("FF"))
                 {
+                    groupIndex = invInfo.u16_ivtFFGroupIndex;
                 }
                 else if (iGroup.GroupName.StartsWith("U"))
                 {
@@ -1180,6 +1183,7 @@ namespace Pelleren.Support
                             (string)Application.Current.FindResource("commsWrongGroupName"));
                         return;
                     }
+                    groupIndex = (uint)tempGroupIndex;
                 }
                 #endregion
 
@@ -1197,7 +1201,7 @@ namespace Pelleren.Support
                         if (isNormalGroup == true)
                         {
                             #region F group
-                            invResult = this.modbusComms.ReadNormalParameter((uint)this.currentInverter.InverterCurrentGroupIndex, (ushort)param.ParamIndex, out paramInfo);
+                            invResult = this.modbusComms.ReadNormalParameter(groupIndex, (ushort)param.ParamIndex, out paramInfo);
                             if (invResult == ModbusComms.CommStatus.NO_ERR)
                             {
                                 param.ParamMaxValue = paramInfo.i16_paramMax;
@@ -2166,7 +2170,7 @@ namespace Pelleren.Support
         /// </summary>
         private void OnAppUpdateMenuClicked(object sender, RoutedEventArgs eventArguments)
         {
-            string systemPath = @"http://203.0.113.10/Resources/Application/{0}";
+            string systemPath = Properties.Settings.Default.updateServerUrl + "/Resources/Application/{0}";
             string version = "ApplicationList.conf";
 
             string url = string.Format(systemPath, version);
@@ -2425,7 +2429,7 @@ namespace Pelleren.Support
         /// </summary>
         private void UpdateLibrary()
         {
-            string systemPath = @"http://203.0.113.10/Resources/Library/{0}";
+            string systemPath = Properties.Settings.Default.updateServerUrl + "/Resources/Library/{0}";
             string version = "LibraryList.conf";
 
             string url = string.Format(systemPath, version);
@@ -2550,7 +2554,7 @@ namespace Pelleren.Support
                     try
                     {
                         OleDbConnection oleConn = new OleDbConnection(@"Provider = Microsoft.Jet.OLEDB.4.0; Data Source="
-                        + mdbfileName + ";Jet OLEDB:Database Password=LIBRARY_PASSWORD_PREFIX" + mdbfileName.Substring(mdbfileName.Length - 10, 3) + mdbfileName.Substring(mdbfileName.Length - 6, 2));
+                        + mdbfileName + ";Jet OLEDB:Database Password=Pelleren" + mdbfileName.Substring(mdbfileName.Length - 10, 3) + mdbfileName.Substring(mdbfileName.Length - 6, 2));
                         oleConn.Open();
                         OleDbCommand oleComm = oleConn.CreateCommand();
                         oleComm.CommandText = "select * from [" + IVTINFOLIBNAME + "]";

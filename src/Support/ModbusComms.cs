@@ -76,7 +76,7 @@ namespace Pelleren.Support
         public ModbusComms()
         {
         }
-        public enum CommStatus : int { OK = 0, ERR_MSG, FAULT_RLY, NO_RLY, LOSS_COMMS }
+        public enum CommStatus : int { OK = 0, NO_ERR = OK, ERR_MSG, FAULT_RLY, NO_RLY, LOSS_COMMS }
         public enum CommErrMsg : int
         {
             NO_ERR = 0,

@@ -90,6 +90,17 @@ namespace Pelleren.Support.Properties
             }
         }
 
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://203.0.113.10")]
+        public string updateServerUrl
+        {
+            get
+            {
+                return ((string)(this["updateServerUrl"]));
+            }
+        }
+
         private void SettingChangingEventHandler(object sender, global::System.Configuration.SettingChangingEventArgs e)
         {
         }

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Pelleren.Support;
+using Xunit;
+
+namespace Pelleren.Tests
+{
+    /// <summary>
+    /// The client of library update and Check for updates, against a server on 127.0.0.1 that the
+    /// test starts.
+    /// </summary>
+    public class WebRequestHelperTests : IDisposable
+    {
+        private static readonly byte[] LibraryBytes = { 0x00, 0x01, 0xAC, 0xFF, 0x42 };
+
+        private readonly HttpListener listener = new HttpListener();
+        private readonly string baseUrl;
+        private readonly string localPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mdb");
+
+        public WebRequestHelperTests()
+        {
+            this.baseUrl = "http://127.0.0.1:" + FreePort() + "/";
+            this.listener.Prefixes.Add(this.baseUrl);
+            this.listener.Start();
+            new Thread(this.Serve) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            this.listener.Close();
+            File.Delete(this.localPath);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        private void Serve()
+        {
+            try
+            {
+                while (this.listener.IsListening)
+                {
+                    HttpListenerContext context = this.listener.GetContext();
+                    string name = context.Request.Url.AbsolutePath;
+                    byte[] body = name == "/Resources/Library/LibraryList.conf" ? Encoding.UTF8.GetBytes("V900_288.mdb\nV900_289.mdb\n")
+                        : name == "/Resources/Library/V900_289.mdb" ? LibraryBytes
+                        : null;
+                    if (body == null)
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+                    else
+                    {
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                    }
+                    context.Response.Close();
+                }
+            }
+            catch (Exception)
+            {
+                // The listener was closed.
+            }
+        }
+
+        [Fact]
+        public void GetArrReadsEachLineOfAListFile()
+        {
+            WebRequestHelper webreader = new WebRequestHelper(this.baseUrl + "Resources/Library/LibraryList.conf");
+
+            Assert.True(webreader.responseFlag);
+            Assert.Equal("V900_288.mdb,V900_289.mdb,", webreader.GetArr());
+        }
+
+        [Fact]
+        public void GetConvertTypeDownloadsOnceToAPath()
+        {
+            string url = this.baseUrl + "Resources/Library/V900_289.mdb";
+            WebRequestHelper webreader = new WebRequestHelper(url);
+
+            webreader.GetConvertType(url, this.localPath);
+
+            Assert.Equal(LibraryBytes, File.ReadAllBytes(this.localPath));
+            Assert.Throws<IOException>(() => webreader.GetConvertType(url, this.localPath));
+        }
+
+        [Fact]
+        public void AddressWhereNothingListensGivesNoResponseAndAMessage()
+        {
+            WebRequestHelper webreader = new WebRequestHelper("http://127.0.0.1:" + FreePort() + "/Resources/Application/ApplicationList.conf");
+
+            Assert.False(webreader.responseFlag);
+            Assert.NotEqual("", webreader.webErrorMessage);
+        }
+    }
+}
