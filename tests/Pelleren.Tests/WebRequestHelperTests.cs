@@ -17,21 +17,20 @@ namespace Pelleren.Tests
     {
         private static readonly byte[] LibraryBytes = { 0x00, 0x01, 0xAC, 0xFF, 0x42 };
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly string baseUrl;
         private readonly string localPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mdb");
 
         public WebRequestHelperTests()
         {
-            this.baseUrl = "http://127.0.0.1:" + FreePort() + "/";
-            this.listener.Prefixes.Add(this.baseUrl);
             this.listener.Start();
+            this.baseUrl = "http://127.0.0.1:" + ((IPEndPoint)this.listener.LocalEndpoint).Port + "/";
             new Thread(this.Serve) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
-            this.listener.Close();
+            this.listener.Stop();
             File.Delete(this.localPath);
         }
 
@@ -44,31 +43,37 @@ namespace Pelleren.Tests
             return port;
         }
 
+        /// <summary>
+        /// Answers each GET with the file of that path, or 404, and closes the connection.
+        /// </summary>
         private void Serve()
         {
             try
             {
-                while (this.listener.IsListening)
+                while (true)
                 {
-                    HttpListenerContext context = this.listener.GetContext();
-                    string name = context.Request.Url.AbsolutePath;
-                    byte[] body = name == "/Resources/Library/LibraryList.conf" ? Encoding.UTF8.GetBytes("V900_288.mdb\nV900_289.mdb\n")
-                        : name == "/Resources/Library/V900_289.mdb" ? LibraryBytes
-                        : null;
-                    if (body == null)
+                    using (TcpClient client = this.listener.AcceptTcpClient())
+                    using (NetworkStream stream = client.GetStream())
                     {
-                        context.Response.StatusCode = 404;
+                        StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                        string name = reader.ReadLine().Split(' ')[1];
+                        while (reader.ReadLine() != "")
+                        {
+                        }
+
+                        byte[] body = name == "/Resources/Library/LibraryList.conf" ? Encoding.UTF8.GetBytes("V900_288.mdb\nV900_289.mdb\n")
+                            : name == "/Resources/Library/V900_289.mdb" ? LibraryBytes
+                            : new byte[0];
+                        byte[] head = Encoding.ASCII.GetBytes((body.Length > 0 ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found")
+                            + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                        stream.Write(head, 0, head.Length);
+                        stream.Write(body, 0, body.Length);
                     }
-                    else
-                    {
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                    }
-                    context.Response.Close();
                 }
             }
             catch (Exception)
             {
-                // The listener was closed.
+                // The listener was stopped.
             }
         }
 
