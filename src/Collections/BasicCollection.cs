@@ -129,14 +129,18 @@ namespace Pelleren.Collections
         /// <param name="item">Item to be removed</param>
         public void Remove(ItemType item)
         {
+            // An item that is not in the list raises no events
+            if (!items.Contains(item))
+            {
+                return;
+            }
+
             // Call being removed callback if any
             if (BeforeRemoved != null)
             {
                 BeforeRemoved(item);
             }
 
-            // Removed is raised even when the item was not in the list, since the result of
-            // List.Remove is ignored.
             items.Remove(item);
 
             // Call been removed callback if any

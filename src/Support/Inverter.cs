@@ -348,12 +348,13 @@ namespace Pelleren.Support
                 {
                     DatabasePath = fi.FullName;
                     DataTable dtInfo = new DataTable();
+                    OleDbConnection Conn = null;
                     try
                     {
                         // The password is built from fixed characters taken near the end of the
                         // full path, so the path must be at least ten characters long. Renaming a
                         // library file changes the password it is opened with.
-                        OleDbConnection Conn = new OleDbConnection("Provider = Microsoft.Jet.OLEDB.4.0; " 
+                        Conn = new OleDbConnection("Provider = Microsoft.Jet.OLEDB.4.0; " 
                             + "Data Source=" + DatabasePath
                             + ";Jet OLEDB:Database Password=Pelleren" + DatabasePath.Substring(DatabasePath.Length - 10, 3) + DatabasePath.Substring(DatabasePath.Length - 6, 2));
                         Conn.Open();
@@ -379,8 +380,9 @@ namespace Pelleren.Support
                     }
                     catch
                     {
-                        // A file that cannot be opened or has no Info table is skipped. The scan
-                        // then moves on to the next .mdb file.
+                        // A file that cannot be opened or has no Info table is closed and skipped.
+                        // The scan then moves on to the next .mdb file.
+                        if (Conn != null) Conn.Close();
                         continue;
                     }
                     if (dtInfo.Rows.Count == 0)

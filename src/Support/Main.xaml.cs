@@ -595,7 +595,7 @@ namespace Pelleren.Support
 
                 Label paramPropertyValueLabel = new Label();
                 paramPropertyValueLabel.Style = (Style)this.FindResource("disablelessLabel");
-                paramPropertyValueLabel.Content = (param.ParamPropertyValue == 2) ? (string)this.FindResource("paramPropertyReadOnly") :
+                paramPropertyValueLabel.Content = (param.IsReadOnly == true) ? (string)this.FindResource("paramPropertyReadOnly") :
                                                 (param.ParamPropertyValue == 1) ? (string)this.FindResource("paramPropertyReadAtRun") :
                                                 (string)this.FindResource("paramPropertyNormal");
 
@@ -988,13 +988,13 @@ namespace Pelleren.Support
                     totalCount += iGroup.ParamList.Count;
                 }
 
-                bool isNormalGroup = true;
                 int currentCount = 0;
                 foreach (ParamGroup iGroup in newInverter.InverterAllGroups)
                 {
 
                     #region Check group
                     uint groupIndex = 0;
+                    bool isNormalGroup = true;
                     if (iGroup.GroupName.StartsWith("FE"))
                     {
                         groupIndex = invInfo.u16_ivtFEGroupIndex;
@@ -1354,6 +1354,10 @@ namespace Pelleren.Support
                         #region F Group para
                         foreach (ParamProperty param in iGroup.ParamList)
                         {
+                            if (param.IsReadOnly == true)
+                            {
+                                continue;
+                            }
                             int percentage = (int)((currentCount * 100.00) / totalCount);
                             processBarForm.UpdateProcessBarPercentage(percentage);
                             if (processBarForm.CancelProgressBar == true)
@@ -1539,7 +1543,7 @@ namespace Pelleren.Support
                 {
                     if (isNormalGroup == true)
                     {
-                        if (param.IsSelected == true)
+                        if ((param.IsSelected == true) && (param.IsReadOnly == false))
                         {
                             int percentage = (int)((currentCount * 100.00) / totalCount);
                             processBarForm.UpdateProcessBarPercentage(percentage);
@@ -1708,6 +1712,10 @@ namespace Pelleren.Support
                 {
                     foreach (ParamProperty param in iGroup.ParamList)
                     {
+                        if (param.IsReadOnly == true)
+                        {
+                            continue;
+                        }
                         int percentage = (int)((currentCount * 100.00) / totalCount);
                         processBarForm.UpdateProcessBarPercentage(percentage);
                         if (processBarForm.CancelProgressBar == true)
@@ -2217,9 +2225,10 @@ namespace Pelleren.Support
                         }
                     }
                 }
-                catch
+                catch (Exception er)
                 {
-
+                    MessageBox.Show(Application.Current.MainWindow,
+                                        (string)this.FindResource("updateCheckFailMessage") + er.Message);
                 }
             }
             else
@@ -2452,6 +2461,10 @@ namespace Pelleren.Support
                 bool isLibraryExist = false;
                 foreach (string nl in nlArray)
                 {
+                    if (Path.GetFileName(nl) != nl)
+                    {
+                        continue;
+                    }
                     foreach (FileInfo fo in libraryFileinfo)
                     {
                         if (nl == fo.Name)
@@ -2550,10 +2563,11 @@ namespace Pelleren.Support
                 {
                     string mdbfileName = afile.FullName;
                     System.Data.DataTable dt = new System.Data.DataTable();
+                    OleDbConnection oleConn = null;
 
                     try
                     {
-                        OleDbConnection oleConn = new OleDbConnection(@"Provider = Microsoft.Jet.OLEDB.4.0; Data Source="
+                        oleConn = new OleDbConnection(@"Provider = Microsoft.Jet.OLEDB.4.0; Data Source="
                         + mdbfileName + ";Jet OLEDB:Database Password=Pelleren" + mdbfileName.Substring(mdbfileName.Length - 10, 3) + mdbfileName.Substring(mdbfileName.Length - 6, 2));
                         oleConn.Open();
                         OleDbCommand oleComm = oleConn.CreateCommand();
@@ -2586,6 +2600,10 @@ namespace Pelleren.Support
                     }
                     catch
                     {
+                        if (oleConn != null)
+                        {
+                            oleConn.Close();
+                        }
                         continue;
                     }
                     if (dt.Rows.Count > 0)

@@ -297,9 +297,7 @@ namespace Pelleren.Support
         {
             get
             {
-                // Only property value 2 counts as read-only; value 3, also described as read-only
-                // above, returns false here.
-                return (paramProperty == 0x02);
+                return (paramProperty == 0x02) || (paramProperty == 0x03);
             }
         }
         /// <summary>

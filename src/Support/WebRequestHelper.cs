@@ -127,11 +127,12 @@ namespace Pelleren.Support
         public string GetArr()
         {
             streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-            while (streamReader.Peek() != -1)
+            string line;
+            while ((line = streamReader.ReadLine()) != null)
             {
                 // Each line gets a trailing comma, so "a\nb" becomes "a,b,"; an empty body returns
                 // null.
-                getArray = getArray + streamReader.ReadLine() + ",";
+                getArray = getArray + line + ",";
             }
             streamReader.Close();
             AbortWeb();

@@ -123,6 +123,7 @@ namespace Pelleren.Support
                 {
                     xmlReader.Close();
                 }
+                schemaStream.Close();
             }
 
             return null;
@@ -158,15 +159,14 @@ namespace Pelleren.Support
                 byte[] outputData = CompressionUtils.Compress(data);
                 // FileMode.Create truncates an existing file, so a failure after this point can
                 // leave it only partly written.
-                FileStream file = new FileStream(filePath, FileMode.Create);
-                file.Write(outputData, 0, outputData.Length);
-                file.Close();
+                using (FileStream file = new FileStream(filePath, FileMode.Create))
+                {
+                    file.Write(outputData, 0, outputData.Length);
+                }
             }
             catch (Exception e)
             {
-                // Only the message of the inner exception is kept; its type and stack trace are
-                // lost.
-                throw new Exception("There was an error marshalling the XML to file: " + e.Message);
+                throw new Exception("There was an error marshalling the XML to file: " + e.Message, e);
             }
             finally
             {

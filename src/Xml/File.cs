@@ -114,7 +114,11 @@ namespace Pelleren.Xml
 			CheckFileName(schemaFilename);
 
 			// Read the schema directly from the schema file
-			XmlSchema s = XmlSchema.Read(XmlReader.Create(schemaFilename), null);
+			XmlSchema s;
+			using (XmlReader schemaReader = XmlReader.Create(schemaFilename))
+			{
+				s = XmlSchema.Read(schemaReader, null);
+			}
 
 			// We will need the target namespace for the Xml document
 			string namespaceName = null;

@@ -133,9 +133,8 @@ namespace Pelleren.Xml
             // Placeholder for double value
             double doubleValue = 0;
 
-            // Double parsing uses the current culture; where the comma is the decimal separator,
-            // "1.5" reads as 15 or fails to parse.
-            if (!double.TryParse(GetStringAttribute(node, attributeName), out doubleValue))
+            if (!double.TryParse(GetStringAttribute(node, attributeName),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out doubleValue))
             {
                 throw new NodeReader.Exception("Attribute <"
                     + attributeName + "> in <" + node.Name + "> is not an double");
@@ -156,7 +155,8 @@ namespace Pelleren.Xml
             // Placeholder for float value
             float floatValue = 0;
 
-            if (!float.TryParse(GetStringAttribute(node, attributeName), out floatValue))
+            if (!float.TryParse(GetStringAttribute(node, attributeName),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatValue))
             {
                 throw new NodeReader.Exception("Attribute <"
                     + attributeName + "> in <" + node.Name + "> is not an float");
@@ -639,7 +639,8 @@ namespace Pelleren.Xml
             double doubleValue = 0;
 
             if (!double.TryParse(
-                GetStringFromSingleChildNode(node, childNodeName), out doubleValue))
+                GetStringFromSingleChildNode(node, childNodeName),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out doubleValue))
             {
                 throw new NodeReader.Exception("Node <" + node.Name
                     + "> is not a double node");
@@ -661,7 +662,8 @@ namespace Pelleren.Xml
             float floatValue = 0;
 
             if (!float.TryParse(
-                GetStringFromSingleChildNode(node, childNodeName), out floatValue))
+                GetStringFromSingleChildNode(node, childNodeName),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatValue))
             {
                 throw new NodeReader.Exception("Node <" + node.Name
                     + "> is not a float node");
@@ -733,7 +735,8 @@ namespace Pelleren.Xml
             // Placeholder for double value
             double doubleValue = 0;
 
-            if (!double.TryParse(GetStringFromNode(node), out doubleValue))
+            if (!double.TryParse(GetStringFromNode(node),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out doubleValue))
             {
                 throw new NodeReader.Exception("Node <" + node.Name
                     + "> is not an double node");
@@ -752,7 +755,8 @@ namespace Pelleren.Xml
             // Placeholder for double value
             float floatValue = 0;
 
-            if (!float.TryParse(GetStringFromNode(node), out floatValue))
+            if (!float.TryParse(GetStringFromNode(node),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatValue))
             {
                 throw new NodeReader.Exception("Node <" + node.Name
                     + "> is not an float node");

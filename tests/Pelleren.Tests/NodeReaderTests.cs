@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Xml;
 using Pelleren.Xml;
 using Xunit;
@@ -27,6 +29,28 @@ namespace Pelleren.Tests
             Assert.Equal(-26L, NodeReader.GetLongFromSingleChildNode(node, "Decimal"));
             Assert.True(NodeReader.GetBoolFromSingleChildNode(node, "Enabled"));
             Assert.Equal("V900", NodeReader.GetStringFromSingleChildNode(node, "Name"));
+        }
+
+        [Fact]
+        public void DecimalsReadTheSameUnderACommaCulture()
+        {
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                XmlNode node = Read("<Motor rated=\"1.5\" slip=\"2.5\"><Ratio>0.25</Ratio><Gain>4.75</Gain></Motor>");
+
+                Assert.Equal(1.5, NodeReader.GetDoubleAttribute(node, "rated"));
+                Assert.Equal(2.5f, NodeReader.GetFloatAttribute(node, "slip"));
+                Assert.Equal(0.25, NodeReader.GetDoubleFromSingleChildNode(node, "Ratio"));
+                Assert.Equal(4.75f, NodeReader.GetFloatFromSingleChildNode(node, "Gain"));
+                Assert.Equal(0.25, NodeReader.GetDoubleFromNode(node.FirstChild));
+                Assert.Equal(4.75f, NodeReader.GetFloatFromNode(node.LastChild));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+            }
         }
 
         [Fact]

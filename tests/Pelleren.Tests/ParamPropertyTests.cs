@@ -63,6 +63,20 @@ namespace Pelleren.Tests
         }
 
         [Fact]
+        public void PropertiesTwoAndThreeAreReadOnly()
+        {
+            ParamProperty param = new ParamProperty();
+            bool[] readOnly = new bool[4];
+            for (uint value = 0; value < 4; value++)
+            {
+                param.ParamPropertyValue = value;
+                readOnly[value] = param.IsReadOnly;
+            }
+
+            Assert.Equal(new[] { false, false, true, true }, readOnly);
+        }
+
+        [Fact]
         public void IndexNameJoinsGroupAndTwoDigitIndex()
         {
             ParamProperty param = new ParamProperty();

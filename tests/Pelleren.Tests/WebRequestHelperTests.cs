@@ -67,7 +67,12 @@ namespace Pelleren.Tests
                         byte[] head = Encoding.ASCII.GetBytes((body.Length > 0 ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found")
                             + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                         stream.Write(head, 0, head.Length);
-                        stream.Write(body, 0, body.Length);
+                        // The body goes out in two pieces, split after its first line, as a
+                        // network may deliver it.
+                        int firstLine = Array.IndexOf(body, (byte)'\n') + 1;
+                        stream.Write(body, 0, firstLine);
+                        Thread.Sleep(200);
+                        stream.Write(body, firstLine, body.Length - firstLine);
                     }
                 }
             }
@@ -78,7 +83,7 @@ namespace Pelleren.Tests
         }
 
         [Fact]
-        public void GetArrReadsEachLineOfAListFile()
+        public void GetArrReadsEachLineOfAListFileThatArrivesInPieces()
         {
             WebRequestHelper webreader = new WebRequestHelper(this.baseUrl + "Resources/Library/LibraryList.conf");
 

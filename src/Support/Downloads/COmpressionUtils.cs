@@ -68,25 +68,33 @@ namespace Pelleren.Support.Downloads
                 return null;
             }
 
-            // The output size is unknown, so decompressed data is collected in fixed 1 KB blocks
-            // until a short read occurs.
+            // The output size is unknown, so decompressed data is collected in fixed 1 KB blocks,
+            // each filled until the stream ends.
             ArrayList blocks = new ArrayList();
             try
             {
-                GZipStream uncompress = new GZipStream(new MemoryStream(comp),
-                                                       CompressionMode.Decompress);
                 byte[] block;
                 int blockLength;
 
-                do
+                using (GZipStream uncompress = new GZipStream(new MemoryStream(comp),
+                                                              CompressionMode.Decompress))
                 {
-                    block = new byte[OUTPUT_BLOCK_SIZE];
+                    do
+                    {
+                        block = new byte[OUTPUT_BLOCK_SIZE];
 
-                    blockLength = uncompress.Read(block, 0, OUTPUT_BLOCK_SIZE);
+                        int readLength;
+                        blockLength = 0;
+                        while ((blockLength < OUTPUT_BLOCK_SIZE) &&
+                               ((readLength = uncompress.Read(block, blockLength, OUTPUT_BLOCK_SIZE - blockLength)) > 0))
+                        {
+                            blockLength += readLength;
+                        }
 
-                    blocks.Add(block);
+                        blocks.Add(block);
+                    }
+                    while (blockLength == OUTPUT_BLOCK_SIZE);
                 }
-                while (blockLength == OUTPUT_BLOCK_SIZE);
 
                 // Now we know the length of the output stream, and each block contains
                 // a chunk of the output. So we create a single output buffer and fill
