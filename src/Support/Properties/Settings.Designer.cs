@@ -32,7 +32,7 @@ namespace Pelleren.Support.Properties
 
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("\"COM1\"")]
+        [global::System.Configuration.DefaultSettingValueAttribute("COM1")]
         public string portName
         {
             get
