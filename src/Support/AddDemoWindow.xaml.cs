@@ -56,10 +56,10 @@ namespace Pelleren.Support
             // Set combobox to index 0
             inverterComboBox.SelectedIndex = 0;
 
-            addButton.Click += OnAddtButtonClicked;
+            addButton.Click += OnAddButtonClicked;
         }
 
-        private void OnAddtButtonClicked(object sender, RoutedEventArgs e)
+        private void OnAddButtonClicked(object sender, RoutedEventArgs e)
         {
             // Values are captured only on Add; closing by other means leaves all three properties
             // null.

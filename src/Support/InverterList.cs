@@ -17,7 +17,7 @@ namespace Pelleren.Support
         /// can index.
         /// </summary>
         private int currentSelectedGroup = 1;
-        private List<Inverter>[] invterList;
+        private List<Inverter>[] inverterList;
 
         private bool isCommsSetup;
         public bool IsCommsSetup { get { return isCommsSetup; } }
@@ -28,9 +28,9 @@ namespace Pelleren.Support
         {
             // Exactly two groups are created here, and both lists exist from construction, so
             // neither is ever null.
-            invterList = new List<Inverter>[2];
-            invterList[0] = new List<Inverter>();
-            invterList[1] = new List<Inverter>();
+            inverterList = new List<Inverter>[2];
+            inverterList[0] = new List<Inverter>();
+            inverterList[1] = new List<Inverter>();
             // The port is shared with the ModbusComms instance, so closing it here also closes it
             // for that object.
             serialPort = modbusComms.SerialPort;

@@ -508,7 +508,7 @@ namespace Pelleren.Support
                 #region Writable text
 
                 TextboxEditControl upDownControl = new TextboxEditControl();
-                upDownControl.ParameProperty = param;
+                upDownControl.ParamProperty = param;
                 upDownControl.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 6
                 upDownControl.SetValue(Grid.RowProperty, paramIndex);
                 upDownControl.Opacity = 1.0;
@@ -2558,8 +2558,8 @@ namespace Pelleren.Support
             
             try
             {
-                DirectoryInfo dictory = new DirectoryInfo("Resources\\Library Resources\\");
-                foreach (FileInfo afile in dictory.GetFiles("*.mdb"))
+                DirectoryInfo directory = new DirectoryInfo("Resources\\Library Resources\\");
+                foreach (FileInfo afile in directory.GetFiles("*.mdb"))
                 {
                     string mdbfileName = afile.FullName;
                     System.Data.DataTable dt = new System.Data.DataTable();
@@ -2687,7 +2687,7 @@ namespace Pelleren.Support
 
         #endregion
 
-        private FileStream fileSteam;
+        private FileStream fileStream;
         public enum DisplayMode
         {
             ShowAll,

@@ -581,7 +581,7 @@ namespace Pelleren.Support
             int currentTickCount = Environment.TickCount;
             // The second loop condition stops early if TickCount wraps to negative during the
             // window, so a wrap means a timeout.
-            int di2passTickCount = currentTickCount + 200;
+            int timeoutTickCount = currentTickCount + 200;
             int index = 0;
             // The character code of this literal is 0xAC, matching the first byte of every request
             // frame.
@@ -591,7 +591,7 @@ namespace Pelleren.Support
             {
                 lock (serialPort)
                 {
-                    while (Environment.TickCount < di2passTickCount && Environment.TickCount >= currentTickCount)
+                    while (Environment.TickCount < timeoutTickCount && Environment.TickCount >= currentTickCount)
                     {
                         byte[] buffer = new byte[1];
 

@@ -9,7 +9,7 @@ using System.Windows.Threading;
 namespace Pelleren.Support
 {
     /// <summary>
-    /// Interaction logic for TextboxEditContol.xaml
+    /// Interaction logic for TextboxEditControl.xaml
     /// </summary>
     ///
     public partial class TextboxEditControl : UserControl
@@ -21,12 +21,12 @@ namespace Pelleren.Support
         private delegate void SetBrushDelegate(object[] arguments);
         private delegate void SetTextBoxDelegate(object[] arguments);
 
-        public delegate void RequestUpdateColorEventHandler(int groupNaumber);
+        public delegate void RequestUpdateColorEventHandler(int groupNumber);
         public event RequestUpdateColorEventHandler RequestUpdateColor;
 
         Brush highlightBrush = Brushes.Blue;
 
-        private ParamProperty parameProperty;
+        private ParamProperty paramProperty;
         private TextBox textBox;
         private Rectangle backgroundRectangle;
 
@@ -37,19 +37,19 @@ namespace Pelleren.Support
             InitializeComponent();
         }
 
-        public ParamProperty ParameProperty
+        public ParamProperty ParamProperty
         {
             get
             {
-                return parameProperty;
+                return paramProperty;
             }
             set
             {
-                parameProperty = value;
+                paramProperty = value;
 
                 // The setter subscribes without unsubscribing, so assigning a new parameter each
                 // time adds another handler and another rectangle and text box to the grid.
-                parameProperty.ParameterDataChanged += new ParameterUpdatedHandler(OnParamDataChanged);
+                paramProperty.ParameterDataChanged += new ParameterUpdatedHandler(OnParamDataChanged);
 
                 backgroundRectangle = new Rectangle();
                 backgroundRectangle.Fill = Brushes.LightGreen;
@@ -68,13 +68,13 @@ namespace Pelleren.Support
                 textBox.Style = (Style)Application.Current.FindResource("transparenttextbox");
                 textBox.FontWeight = FontWeights.SemiBold;
 
-                if (parameProperty.IsReadOnly == true)
+                if (paramProperty.IsReadOnly == true)
                 {
                     textBox.Foreground = Brushes.Black;
                 }
                 else
                 { 
-                    if (parameProperty.SameAsDefault)
+                    if (paramProperty.SameAsDefault)
                     {
                         textBox.Foreground = Brushes.Black;
                     }
@@ -88,13 +88,13 @@ namespace Pelleren.Support
                 textBox.BorderThickness = new Thickness(0, 0, 0, 0);
                 textBox.VerticalContentAlignment = VerticalAlignment.Center;
                 textBox.HorizontalContentAlignment = HorizontalAlignment.Center;
-                textBox.Text = parameProperty.ParamValuePlusUnit;
+                textBox.Text = paramProperty.ParamValuePlusUnit;
 
                 textBox.KeyDown += OnTextBoxKeyDown;
 
                 // Read-only or locked parameters get no focus handlers, so they never enter edit
                 // mode.
-                if (parameProperty.IsReadOnly == true || parameProperty.IsLocked == true)
+                if (paramProperty.IsReadOnly == true || paramProperty.IsLocked == true)
                 {
                     textBox.IsReadOnly = true;
                 }
@@ -118,7 +118,7 @@ namespace Pelleren.Support
             object[] theArguments = new object[2]
             {
                 textBox,
-                parameProperty.ParamValuePlusUnit
+                paramProperty.ParamValuePlusUnit
             };
 
             textBox.Dispatcher.Invoke(DispatcherPriority.Normal, new SetTextBoxDelegate(TextBoxUpdate), theArguments);
@@ -127,7 +127,7 @@ namespace Pelleren.Support
 
             brushArguments[0] = textBox;
 
-            if (parameProperty.SameAsDefault)
+            if (paramProperty.SameAsDefault)
             {
                 brushArguments[1] = Brushes.Black;
             }
@@ -178,7 +178,7 @@ namespace Pelleren.Support
         /// </summary>
         private void StartEdit()
         {
-            textBox.Text = parameProperty.ParamValueNoUnit;
+            textBox.Text = paramProperty.ParamValueNoUnit;
 
             backgroundRectangle.Opacity = 1;
 
@@ -194,21 +194,21 @@ namespace Pelleren.Support
         {
             try
             {
-                if (parameProperty.ParamValueNoUnit != textBox.Text)
+                if (paramProperty.ParamValueNoUnit != textBox.Text)
                 {
                     // Scales the entered value to the stored integer. Example: with two decimal
                     // places, "12.34" becomes 1234. The cast to Int32 drops any further fraction,
                     // so "1.239" becomes 123.
-                    Int32 newValue = (Int32)((Decimal)Convert.ToDecimal(textBox.Text) * (Decimal)Math.Pow(10, parameProperty.ParamDecimalPlaces));
+                    Int32 newValue = (Int32)((Decimal)Convert.ToDecimal(textBox.Text) * (Decimal)Math.Pow(10, paramProperty.ParamDecimalPlaces));
 
-                    Int32 minValue = parameProperty.ParamMinValue;
-                    Int32 maxValue = parameProperty.ParamMaxValue;
+                    Int32 minValue = paramProperty.ParamMinValue;
+                    Int32 maxValue = paramProperty.ParamMaxValue;
 
                     // Signed limits are reread as 16-bit values, so a stored 65535 means -1.
-                    if (parameProperty.IsSignedParam)
+                    if (paramProperty.IsSignedParam)
                     {
-                        minValue = (Int16)parameProperty.ParamMinValue;
-                        maxValue = (Int16)parameProperty.ParamMaxValue;
+                        minValue = (Int16)paramProperty.ParamMinValue;
+                        maxValue = (Int16)paramProperty.ParamMaxValue;
                     }
 
                     if (newValue < minValue || newValue > maxValue)
@@ -217,25 +217,25 @@ namespace Pelleren.Support
                     }
                     else
                     {
-                        parameProperty.ParamValue = newValue;
+                        paramProperty.ParamValue = newValue;
                     }
                 }
             }
-            catch (Exception eventArguments)
+            catch (Exception ex)
             {
-                MessageBox.Show(Application.Current.MainWindow, String.Format((string)Application.Current.FindResource("paramValueInvalidInput"), eventArguments.Message));
+                MessageBox.Show(Application.Current.MainWindow, String.Format((string)Application.Current.FindResource("paramValueInvalidInput"), ex.Message));
             }
 
             // Even after a rejected value, the text is reset to the current value with its unit.
-            textBox.Text = parameProperty.ParamValuePlusUnit;
+            textBox.Text = paramProperty.ParamValuePlusUnit;
 
-            if (parameProperty.IsReadOnly == true)
+            if (paramProperty.IsReadOnly == true)
             {
                 textBox.Foreground = Brushes.Black;
             }
             else
             { 
-                if (parameProperty.SameAsDefault)
+                if (paramProperty.SameAsDefault)
                 {
                     textBox.Foreground = Brushes.Black;
                 }
