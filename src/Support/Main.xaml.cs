@@ -376,7 +376,7 @@ namespace Pelleren.Support
                     }
                 }
 
-                int paramThingIndex = 0;
+                int columnIndex = 0;
 
                 #region Read single data button
                 Button REbutton = new Button();
@@ -396,11 +396,11 @@ namespace Pelleren.Support
                 REbutton.Tag = param;
                 REbutton.Click += OnReadSingleParamButtonClicked;     // Add listening events
 
-                REbutton.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 0
+                REbutton.SetValue(Grid.ColumnProperty, columnIndex);    // column 0
                 REbutton.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(REbutton);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 #region Write single data button
@@ -433,11 +433,11 @@ namespace Pelleren.Support
                 WRbutton.Tag = param;
                 WRbutton.Click += OnWriteSingleParamButtonClicked;
 
-                WRbutton.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramTingIndex - 1 
+                WRbutton.SetValue(Grid.ColumnProperty, columnIndex);    // column 1
                 WRbutton.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(WRbutton);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 #region Checkbox - The minimum unit of description
@@ -451,10 +451,10 @@ namespace Pelleren.Support
                 paramCheckBox.HorizontalAlignment = HorizontalAlignment.Center;
                 paramCheckBox.VerticalAlignment = VerticalAlignment.Center;
 
-                paramCheckBox.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramTingIndex - 2 
+                paramCheckBox.SetValue(Grid.ColumnProperty, columnIndex);    // column 2
                 paramCheckBox.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(paramCheckBox);
-                paramThingIndex++;
+                columnIndex++;
 
                 #endregion
 
@@ -464,12 +464,12 @@ namespace Pelleren.Support
                 paramIndexLabel.Style = (Style)this.FindResource("disablelessLabel");
                 paramIndexLabel.Content = param.ParamIndexName;
 
-                paramIndexLabel.SetValue(Grid.ColumnProperty, paramThingIndex);   // paramThingIndex - 3
+                paramIndexLabel.SetValue(Grid.ColumnProperty, columnIndex);   // column 3
                 paramIndexLabel.SetValue(Grid.RowProperty, paramIndex);
                 paramIndexLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
                 this.parameterGrid.Children.Add(paramIndexLabel);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 #region Parameter description name
@@ -479,11 +479,11 @@ namespace Pelleren.Support
                 paramDisplayLabel.Content = param.ParamNameShort;
                 paramDisplayLabel.ToolTip = param.ParamNameShort;
                 ToolTipService.SetShowDuration(paramDisplayLabel, 100000);
-                paramDisplayLabel.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 4
+                paramDisplayLabel.SetValue(Grid.ColumnProperty, columnIndex);    // column 4
                 paramDisplayLabel.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(paramDisplayLabel);
 
-                paramThingIndex++;
+                columnIndex++;
 
                 #endregion
 
@@ -498,18 +498,18 @@ namespace Pelleren.Support
                 BitmapImage parameterHelpImageBitmap = new BitmapImage(new Uri("/Resources/Picture Resources/Question.ico", UriKind.Relative));
                 paramHelpImage.Source = parameterHelpImageBitmap;
 
-                paramHelpImage.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 5
+                paramHelpImage.SetValue(Grid.ColumnProperty, columnIndex);    // column 5
                 paramHelpImage.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(paramHelpImage);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 #region Writable text
 
                 TextboxEditControl upDownControl = new TextboxEditControl();
                 upDownControl.ParamProperty = param;
-                upDownControl.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 6
+                upDownControl.SetValue(Grid.ColumnProperty, columnIndex);    // column 6
                 upDownControl.SetValue(Grid.RowProperty, paramIndex);
                 upDownControl.Opacity = 1.0;
                 if (iGroup.GroupReadonly)
@@ -523,7 +523,7 @@ namespace Pelleren.Support
 
                 this.parameterGrid.Children.Add(upDownControl);
 
-                paramThingIndex++;
+                columnIndex++;
 
                 #endregion
 
@@ -542,11 +542,11 @@ namespace Pelleren.Support
                 
                 defvalueLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
 
-                defvalueLabel.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 7
+                defvalueLabel.SetValue(Grid.ColumnProperty, columnIndex);    // column 7
                 defvalueLabel.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(defvalueLabel);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 #region Minvalue
@@ -563,11 +563,11 @@ namespace Pelleren.Support
                 }
                 minvalueLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
 
-                minvalueLabel.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 8
+                minvalueLabel.SetValue(Grid.ColumnProperty, columnIndex);    // column 8
                 minvalueLabel.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(minvalueLabel);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 #region Maxvalue
@@ -584,11 +584,11 @@ namespace Pelleren.Support
                 }
                 maxvalueLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
 
-                maxvalueLabel.SetValue(Grid.ColumnProperty, paramThingIndex);    // paramThingIndex - 9
+                maxvalueLabel.SetValue(Grid.ColumnProperty, columnIndex);    // column 9
                 maxvalueLabel.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(maxvalueLabel);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 #region ParamProperty
@@ -601,11 +601,11 @@ namespace Pelleren.Support
 
                 paramPropertyValueLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
 
-                paramPropertyValueLabel.SetValue(Grid.ColumnProperty, paramThingIndex);  // paramThingIndex - 10
+                paramPropertyValueLabel.SetValue(Grid.ColumnProperty, columnIndex);  // column 10
                 paramPropertyValueLabel.SetValue(Grid.RowProperty, paramIndex);
                 this.parameterGrid.Children.Add(paramPropertyValueLabel);
 
-                paramThingIndex++;
+                columnIndex++;
                 #endregion
 
                 paramIndex++;
@@ -972,11 +972,11 @@ namespace Pelleren.Support
                 invInfo.s_ivtName = newInverter.IvtInfo.s_ivtName;
                 newInverter.IvtInfo = invInfo;
 
-                #region Process bar settings
-                ProgressBarWindow processBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowReadParam"));
-                processBarForm.Owner = Application.Current.MainWindow;
-                processBarForm.Show();
-                //Process bar settings end here.
+                #region Progress bar settings
+                ProgressBarWindow progressBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowReadParam"));
+                progressBarForm.Owner = Application.Current.MainWindow;
+                progressBarForm.Show();
+                //Progress bar settings end here.
                 #endregion
 
 
@@ -1029,10 +1029,10 @@ namespace Pelleren.Support
                     foreach (ParamProperty param in iGroup.ParamList)
                     {
                         int percentage = (int)((currentCount * 100.00) / totalCount);
-                        processBarForm.UpdateProcessBarPercentage(percentage);
-                        if (processBarForm.CancelProgressBar == true)
+                        progressBarForm.UpdateProgressBarPercentage(percentage);
+                        if (progressBarForm.CancelProgressBar == true)
                         {
-                            processBarForm.Close();
+                            progressBarForm.Close();
                             isErrOccur = true;
                             break;
                         }
@@ -1088,9 +1088,9 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                if(processBarForm != null)
+                if(progressBarForm != null)
                 {
-                    processBarForm.Close();
+                    progressBarForm.Close();
                 }
 
                 if (isErrOccur == false)
@@ -1138,11 +1138,11 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                #region Process bar settings
-                ProgressBarWindow processBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowReadParam"));
-                processBarForm.Owner = Application.Current.MainWindow;
-                processBarForm.Show();
-                //Process bar settings end here.
+                #region Progress bar settings
+                ProgressBarWindow progressBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowReadParam"));
+                progressBarForm.Owner = Application.Current.MainWindow;
+                progressBarForm.Show();
+                //Progress bar settings end here.
                 #endregion
 
 
@@ -1192,10 +1192,10 @@ namespace Pelleren.Support
                     if (param.IsSelected == true)
                     {
                         int percentage = (int)((currentCount * 100.00) / totalCount);
-                        processBarForm.UpdateProcessBarPercentage(percentage);
-                        if (processBarForm.CancelProgressBar == true)
+                        progressBarForm.UpdateProgressBarPercentage(percentage);
+                        if (progressBarForm.CancelProgressBar == true)
                         {
-                            processBarForm.Close();
+                            progressBarForm.Close();
                             break;
                         }
                         if (isNormalGroup == true)
@@ -1243,9 +1243,9 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                if (processBarForm != null)
+                if (progressBarForm != null)
                 {
-                    processBarForm.Close();
+                    progressBarForm.Close();
                 }
                 this.CreateTableContents();
             }
@@ -1295,11 +1295,11 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                #region Process bar settings
-                ProgressBarWindow processBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowWriteParam"));
-                processBarForm.Owner = Application.Current.MainWindow;
-                processBarForm.Show();
-                //Process bar settings end here.
+                #region Progress bar settings
+                ProgressBarWindow progressBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowWriteParam"));
+                progressBarForm.Owner = Application.Current.MainWindow;
+                progressBarForm.Show();
+                //Progress bar settings end here.
                 #endregion
 
 
@@ -1359,10 +1359,10 @@ namespace Pelleren.Support
                                 continue;
                             }
                             int percentage = (int)((currentCount * 100.00) / totalCount);
-                            processBarForm.UpdateProcessBarPercentage(percentage);
-                            if (processBarForm.CancelProgressBar == true)
+                            progressBarForm.UpdateProgressBarPercentage(percentage);
+                            if (progressBarForm.CancelProgressBar == true)
                             {
-                                processBarForm.Close();
+                                progressBarForm.Close();
                                 isErrOccur = true;
                                 break;
                             }
@@ -1430,9 +1430,9 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                if (processBarForm != null)
+                if (progressBarForm != null)
                 {
-                    processBarForm.Close();
+                    progressBarForm.Close();
                 }
             }
             else
@@ -1488,11 +1488,11 @@ namespace Pelleren.Support
                 }
                 #endregion 
 
-                #region Process bar settings
-                ProgressBarWindow processBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowWriteParam"));
-                processBarForm.Owner = Application.Current.MainWindow;
-                processBarForm.Show();
-                //Process bar settings end here.
+                #region Progress bar settings
+                ProgressBarWindow progressBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowWriteParam"));
+                progressBarForm.Owner = Application.Current.MainWindow;
+                progressBarForm.Show();
+                //Progress bar settings end here.
                 #endregion
 
 
@@ -1546,10 +1546,10 @@ namespace Pelleren.Support
                         if ((param.IsSelected == true) && (param.IsReadOnly == false))
                         {
                             int percentage = (int)((currentCount * 100.00) / totalCount);
-                            processBarForm.UpdateProcessBarPercentage(percentage);
-                            if (processBarForm.CancelProgressBar == true)
+                            progressBarForm.UpdateProgressBarPercentage(percentage);
+                            if (progressBarForm.CancelProgressBar == true)
                             {
-                                processBarForm.Close();
+                                progressBarForm.Close();
                                 isErrOccur = true;
                                 break;
                             }
@@ -1615,9 +1615,9 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                if (processBarForm != null)
+                if (progressBarForm != null)
                 {
-                    processBarForm.Close();
+                    progressBarForm.Close();
                 }
             }
             else
@@ -1664,11 +1664,11 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                #region Process bar settings
-                ProgressBarWindow processBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowWriteParam"));
-                processBarForm.Owner = Application.Current.MainWindow;
-                processBarForm.Show();
-                //Process bar settings end here.
+                #region Progress bar settings
+                ProgressBarWindow progressBarForm = new ProgressBarWindow((string)Application.Current.FindResource("progressBarWindowWriteParam"));
+                progressBarForm.Owner = Application.Current.MainWindow;
+                progressBarForm.Show();
+                //Progress bar settings end here.
                 #endregion
 
                 #region Parameter write
@@ -1717,10 +1717,10 @@ namespace Pelleren.Support
                             continue;
                         }
                         int percentage = (int)((currentCount * 100.00) / totalCount);
-                        processBarForm.UpdateProcessBarPercentage(percentage);
-                        if (processBarForm.CancelProgressBar == true)
+                        progressBarForm.UpdateProgressBarPercentage(percentage);
+                        if (progressBarForm.CancelProgressBar == true)
                         {
-                            processBarForm.Close();
+                            progressBarForm.Close();
                             break;
                         }
 
@@ -1783,9 +1783,9 @@ namespace Pelleren.Support
                 }
                 #endregion
 
-                if (processBarForm != null)
+                if (progressBarForm != null)
                 {
-                    processBarForm.Close();
+                    progressBarForm.Close();
                 }
             }
             else
@@ -2179,9 +2179,9 @@ namespace Pelleren.Support
         private void OnAppUpdateMenuClicked(object sender, RoutedEventArgs eventArguments)
         {
             string systemPath = Properties.Settings.Default.updateServerUrl + "/Resources/Application/{0}";
-            string version = "ApplicationList.conf";
+            string listFileName = "ApplicationList.conf";
 
-            string url = string.Format(systemPath, version);
+            string url = string.Format(systemPath, listFileName);
             WebRequestHelper webreader = new WebRequestHelper(url);     // Download the code in version txt file
 
             if (webreader.responseFlag == true)
@@ -2195,25 +2195,25 @@ namespace Pelleren.Support
                 string[] newv = newversion.Split(separatingStrings, StringSplitOptions.None);
 
                 char[] sArray = { '.' };
-                string[] newpro = newv[0].Split(sArray);
-                string[] bg = ((string)this.FindResource("softwareVersionNumber")).Split(sArray);
+                string[] newVersionParts = newv[0].Split(sArray);
+                string[] currentVersionParts = ((string)this.FindResource("softwareVersionNumber")).Split(sArray);
                 try
                 {
                     string appDownloadLink = (string)this.FindResource("appDownloadWeblink");
 
-                    if (System.Convert.ToInt16(newpro[0]) > System.Convert.ToInt16(bg[0]))
+                    if (System.Convert.ToInt16(newVersionParts[0]) > System.Convert.ToInt16(currentVersionParts[0]))
                     {
                         Process.Start(appDownloadLink);
                     }
                     else
                     {
-                        if (System.Convert.ToInt16(newpro[1]) > System.Convert.ToInt16(bg[1]))
+                        if (System.Convert.ToInt16(newVersionParts[1]) > System.Convert.ToInt16(currentVersionParts[1]))
                         {
                             Process.Start(appDownloadLink);
                         }
                         else
                         {
-                            if (System.Convert.ToInt16(newpro[2]) > System.Convert.ToInt16(bg[2]))
+                            if (System.Convert.ToInt16(newVersionParts[2]) > System.Convert.ToInt16(currentVersionParts[2]))
                             {
                                 Process.Start(appDownloadLink);
                             }
@@ -2439,9 +2439,9 @@ namespace Pelleren.Support
         private void UpdateLibrary()
         {
             string systemPath = Properties.Settings.Default.updateServerUrl + "/Resources/Library/{0}";
-            string version = "LibraryList.conf";
+            string listFileName = "LibraryList.conf";
 
-            string url = string.Format(systemPath, version);
+            string url = string.Format(systemPath, listFileName);
             WebRequestHelper webreader = new WebRequestHelper(url);     // Download the code in version txt file
 
             if (webreader.responseFlag == true)
@@ -2479,7 +2479,7 @@ namespace Pelleren.Support
                         webreader = new WebRequestHelper(url);
                         if (webreader.responseFlag)
                         {
-                            webreader.GetConvertType(url, libraryDirectory.FullName + nl);
+                            webreader.DownloadFile(url, libraryDirectory.FullName + nl);
 
 
                             #region Delete one old version library.

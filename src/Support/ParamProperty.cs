@@ -455,25 +455,25 @@ namespace Pelleren.Support
             {
                 // Builds a format such as "{0:F2}". A negative decimalPlaces gives an invalid
                 // format string and String.Format throws.
-                String unitStr = "{0:F" + decimalPlaces.ToString() + "}";
+                String formatStr = "{0:F" + decimalPlaces.ToString() + "}";
 
-                float i_paramValue;
+                float displayValue;
                 if (IsSignedParam)
                 {
                     // The short cast reinterprets the 16-bit word as signed: raw 65535 with 1
                     // decimal place displays as "-0.1", while the unsigned branch would show
                     // "6553.5".
-                    i_paramValue = (short)paramValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = (short)paramValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
                 else
                 {
                     // Division is done in float, so large raw values with many decimals can show
                     // rounding in the last digits.
-                    i_paramValue = paramValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = paramValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
                 // Formats with the current culture, so the decimal separator follows the user's
                 // locale.
-                return String.Format(unitStr, i_paramValue)
+                return String.Format(formatStr, displayValue)
                     + " " + paramUnit;
             }
         }
@@ -485,18 +485,18 @@ namespace Pelleren.Support
         {
             get
             {
-                String unitStr = "{0:F" + decimalPlaces.ToString() + "}";
+                String formatStr = "{0:F" + decimalPlaces.ToString() + "}";
 
-                float i_paramValue;
+                float displayValue;
                 if (IsSignedParam)
                 {
-                    i_paramValue = (short)paramValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = (short)paramValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
                 else
                 {
-                    i_paramValue = paramValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = paramValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
-                return String.Format(unitStr, i_paramValue);
+                return String.Format(formatStr, displayValue);
             }
         }
         /// <summary>
@@ -506,18 +506,18 @@ namespace Pelleren.Support
         {
             get
             {
-                String unitStr = "{0:F" + decimalPlaces.ToString() + "}";
+                String formatStr = "{0:F" + decimalPlaces.ToString() + "}";
 
-                float i_paramValue;
+                float displayValue;
                 if (IsSignedParam)
                 {
-                    i_paramValue = (short)paramDefValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = (short)paramDefValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
                 else
                 {
-                    i_paramValue = paramDefValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = paramDefValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
-                return String.Format(unitStr, i_paramValue);
+                return String.Format(formatStr, displayValue);
             }
         }
         /// <summary>
@@ -527,18 +527,18 @@ namespace Pelleren.Support
         {
             get
             {
-                String unitStr = "{0:F" + decimalPlaces.ToString() + "}";
+                String formatStr = "{0:F" + decimalPlaces.ToString() + "}";
 
-                float i_paramValue;
+                float displayValue;
                 if (IsSignedParam)
                 {
-                    i_paramValue = (short)paramMaxValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = (short)paramMaxValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
                 else
                 {
-                    i_paramValue = paramMaxValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = paramMaxValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
-                return String.Format(unitStr, i_paramValue);
+                return String.Format(formatStr, displayValue);
             }
         }
         /// <summary>
@@ -548,18 +548,18 @@ namespace Pelleren.Support
         {
             get
             {
-                String unitStr = "{0:F" + decimalPlaces.ToString() + "}";
+                String formatStr = "{0:F" + decimalPlaces.ToString() + "}";
 
-                float i_paramValue;
+                float displayValue;
                 if (IsSignedParam)
                 {
-                    i_paramValue = (short)paramMinValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = (short)paramMinValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
                 else
                 {
-                    i_paramValue = paramMinValue / (float)Math.Pow(10.0, decimalPlaces);
+                    displayValue = paramMinValue / (float)Math.Pow(10.0, decimalPlaces);
                 }
-                return String.Format(unitStr, i_paramValue);
+                return String.Format(formatStr, displayValue);
             }
         }
         #endregion

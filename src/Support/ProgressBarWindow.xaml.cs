@@ -41,7 +41,7 @@ namespace Pelleren.Support
         /// Set the progress bar percentage
         /// </summary>
         /// <param name="value"></param>
-        public void UpdateProcessBarPercentage(int value)
+        public void UpdateProgressBarPercentage(int value)
         {
             percentageProgressBar.Value = value;
             percentageTextBlock.Text = value.ToString() + "%";

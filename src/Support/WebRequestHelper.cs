@@ -68,7 +68,7 @@ namespace Pelleren.Support
         /// <returns>File content string</returns>
         public string GetWebFileContent(string url)
         {
-            string m_result = "";
+            string result = "";
             try
             {
                 WebClient web = new WebClient();
@@ -76,22 +76,22 @@ namespace Pelleren.Support
                 // Any failure is swallowed and an empty string returned, so an empty file and a
                 // failed download look the same.
                 Byte[] pageData = web.DownloadData(url);
-                m_result = Encoding.UTF8.GetString(pageData);
+                result = Encoding.UTF8.GetString(pageData);
             }
             catch
             {
 
             }
 
-            return m_result;
+            return result;
         }
 
         /// <summary>
-        /// Retrieve the type data from website and save as local file.
+        /// Download the file at serviceUrl and save it as a local file.
         /// </summary>
         /// <param name="serviceUrl">Web service URL</param>
         /// <param name="localUrl">Local URL</param>
-        public void GetConvertType(string serviceUrl, string localUrl)
+        public void DownloadFile(string serviceUrl, string localUrl)
         {
             WebClient webClient = new WebClient();
             byte[] byteData = webClient.DownloadData(serviceUrl);

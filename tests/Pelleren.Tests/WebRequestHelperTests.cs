@@ -92,15 +92,15 @@ namespace Pelleren.Tests
         }
 
         [Fact]
-        public void GetConvertTypeDownloadsOnceToAPath()
+        public void DownloadFileWritesOnceToAPath()
         {
             string url = this.baseUrl + "Resources/Library/V900_289.mdb";
             WebRequestHelper webreader = new WebRequestHelper(url);
 
-            webreader.GetConvertType(url, this.localPath);
+            webreader.DownloadFile(url, this.localPath);
 
             Assert.Equal(LibraryBytes, File.ReadAllBytes(this.localPath));
-            Assert.Throws<IOException>(() => webreader.GetConvertType(url, this.localPath));
+            Assert.Throws<IOException>(() => webreader.DownloadFile(url, this.localPath));
         }
 
         [Fact]
