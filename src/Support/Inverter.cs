@@ -200,7 +200,7 @@ namespace Pelleren.Support
         /// </summary>
         private int FindParamDef(string paramDef, uint ivtID)
         {
-            IEnumerable<IGrouping<int, int>> lookup = default(IEnumerable<IGrouping<int, int>>);
+            IEnumerable<IGrouping<int, int>> lookup = null;
             if (paramDef == "F004")
             {
                 lookup = packages.ToLookup(p => p.IvtID, p => p.F004);
@@ -314,8 +314,7 @@ namespace Pelleren.Support
         /// </summary>
         private double FindPower(uint ivtID)
         {
-            IEnumerable<IGrouping<int, double>> lookup = default(IEnumerable<IGrouping<int, double>>);
-            lookup = packages.ToLookup(p => p.IvtID, p => p.IvtPower);
+            IEnumerable<IGrouping<int, double>> lookup = packages.ToLookup(p => p.IvtID, p => p.IvtPower);
 
             if (lookup != null)
             {
@@ -501,8 +500,6 @@ namespace Pelleren.Support
 
         private void LoadParamProperty(string databasePath)
         {
-            ResourceDictionary rd = new ResourceDictionary();
-
             try
             {
                 OleDbConnection Conn = new OleDbConnection("Provider = Microsoft.Jet.OLEDB.4.0; " 
@@ -616,8 +613,6 @@ namespace Pelleren.Support
 
         private void LoadGroupName(string databasePath)
         {
-            ResourceDictionary rd = new ResourceDictionary();
-  
             try
             {
                 OleDbConnection Conn = new OleDbConnection("Provider = Microsoft.Jet.OLEDB.4.0; "

@@ -73,7 +73,7 @@ namespace Pelleren.Support
             #region Communication and inverter initial
 
             this.modbusComms = new ModbusComms();
-            this.currentInverter = new Inverter(900, 288, 9, Inverter.InvertSource.DEFAULT);
+            this.currentInverter = new Inverter(900, 288, DEFIVTID, Inverter.InvertSource.DEFAULT);
             this.AllInverters.Add(this.currentInverter);
             this.Closing += this.OnClosing;
             this.commsSetupMenuItem.Click += this.OnCommsSetupMenuClicked;

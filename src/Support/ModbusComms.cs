@@ -642,12 +642,12 @@ namespace Pelleren.Support
         internal ushort DecodeMessageLH(byte[] message, int start)
         {
             // Low byte first: bytes {0x34, 0x12} give 0x1234.
-            return (ushort)(message[start] + ((byte)message[start + 1] << 8));
+            return (ushort)(message[start] + (message[start + 1] << 8));
         }
         internal ushort DecodeMessageHL(byte[] message, int start)
         {
             // High byte first: bytes {0x12, 0x34} give 0x1234.
-            return (ushort)(message[start + 1] + ((byte)message[start] << 8));
+            return (ushort)(message[start + 1] + (message[start] << 8));
         }
         /// <summary>
         /// Table-driven CRC over the first length bytes, starting from 0xFFFF. The result is sent

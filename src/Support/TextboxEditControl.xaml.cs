@@ -156,8 +156,7 @@ namespace Pelleren.Support
         {
             if (editing)
             {
-                // Both operands test Return, so only that key commits an edit.
-                if (eventArguments.Key == Key.Return || eventArguments.Key == Key.Return)
+                if (eventArguments.Key == Key.Return)
                 {
                     EndEdit();
 
@@ -199,7 +198,7 @@ namespace Pelleren.Support
                     // Scales the entered value to the stored integer. Example: with two decimal
                     // places, "12.34" becomes 1234. The cast to Int32 drops any further fraction,
                     // so "1.239" becomes 123.
-                    Int32 newValue = (Int32)((Decimal)Convert.ToDecimal(textBox.Text) * (Decimal)Math.Pow(10, paramProperty.ParamDecimalPlaces));
+                    Int32 newValue = (Int32)(Convert.ToDecimal(textBox.Text) * (Decimal)Math.Pow(10, paramProperty.ParamDecimalPlaces));
 
                     Int32 minValue = paramProperty.ParamMinValue;
                     Int32 maxValue = paramProperty.ParamMaxValue;
